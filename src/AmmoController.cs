@@ -1,4 +1,5 @@
 using UnityEngine;
+using Wisdom;
 
 public class AmmoController : MonoBehaviour {
 

@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using Wisdom;
 
 /// <summary>
 /// Lists every hero prefab under Resources/Heroes as a slot and lets the player buy the selected

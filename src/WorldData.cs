@@ -1,4 +1,5 @@
 using System;
+using Wisdom;
 
 /// <summary>
 /// Serializable save data for stages, gem count and owned hero names.

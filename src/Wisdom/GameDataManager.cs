@@ -41,6 +41,7 @@ namespace Wisdom
             if (Instance == null)
             {
                 Instance = this;
+                LoadWorldData();
             }
             else
             {

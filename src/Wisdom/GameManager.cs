@@ -165,8 +165,8 @@ namespace Wisdom
                 //loop trough all of the existing touches
                 for (int i = 0; i < Input.touchCount; i++)
                 {
-                    //if the first one of those touches have ended
-                    if (Input.GetTouch(0).phase == TouchPhase.Ended)
+                    //if this touch has ended
+                    if (Input.GetTouch(i).phase == TouchPhase.Ended)
                     {
                         //get the position of the touch on screen
                         Vector3 touchPosition = Camera.main.ScreenToWorldPoint(Input.GetTouch(i).position);
