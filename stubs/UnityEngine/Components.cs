@@ -18,7 +18,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Component
     {
-        public Sprite sprite;
         public Color color = Color.white;
     }
 
@@ -82,11 +81,8 @@ namespace UnityEngine
 
     public enum TouchPhase
     {
-        Began,
-        Moved,
         Stationary,
-        Ended,
-        Canceled
+        Ended
     }
 
     public struct Touch
