@@ -256,17 +256,8 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    object value = field.GetValue(c);
-                    if (value is Object o && copies.TryGetValue(o, out Object copy))
+                    if (field.GetValue(c) is Object o && copies.TryGetValue(o, out Object copy))
                         field.SetValue(c, copy);
-                    else if (value is Object[] list && list.Any(i => i is not null && copies.ContainsKey(i)))
-                    {
-                        var copyList = (Object[])list.Clone();
-                        for (int i = 0; i < list.Length; i++)
-                            if (list[i] is not null && copies.TryGetValue(list[i], out Object item))
-                                copyList[i] = item;
-                        field.SetValue(c, copyList);
-                    }
                 }
             }
         }
@@ -281,11 +272,6 @@ namespace UnityEngine
                     roots.Remove(g);
                 else
                     g.transform.parent.children.Remove(g.transform);
-            }
-            else if (target is Component c)
-            {
-                c.destroyed = true;
-                c.gameObject.components.Remove(c);
             }
         }
 

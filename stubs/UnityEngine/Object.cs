@@ -126,7 +126,7 @@ namespace UnityEngine
 
         public string tag => gameObject.tag;
 
-        internal override bool Dead => destroyed || gameObject.destroyed;
+        internal override bool Dead => gameObject.destroyed;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
