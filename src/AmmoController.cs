@@ -107,10 +107,12 @@ public class AmmoController : MonoBehaviour {
 				Transform healthBarTr = monster.transform.Find ("HealthBarHolder/HealthBar");
 				HealthBar healthBar = healthBarTr.GetComponent<HealthBar> ();
 
+				bool wasAlive = healthBar.CurrentHealth > 0;
 				healthBar.CurrentHealth -= finalAttack;
 				
-				// Corpse and gold are granted only on the hit that brings health to zero or below.
-				if (healthBar.CurrentHealth <= 0) {
+				// Corpse and gold are granted only on the hit that brings health to zero or below,
+				// not again for a monster that an earlier hit this frame left awaiting its destroy.
+				if (wasAlive && healthBar.CurrentHealth <= 0) {
 					Instantiate(monsterController.Corpse, monster.transform.position, Quaternion.identity);
 					Destroy(monster);
 					this.gameManager.Gold += monsterController.GoldReward;
@@ -135,9 +137,10 @@ public class AmmoController : MonoBehaviour {
 			HealthBar healthBar = healthBarTr.GetComponent<HealthBar> ();
 			
 			float finalAttack = Random.Range(this.heroLevel.MinPower, this.heroLevel.MaxPower);
+			bool wasAlive = healthBar.CurrentHealth > 0;
 			healthBar.CurrentHealth -= finalAttack;
 			
-			if (healthBar.CurrentHealth <= 0) {
+			if (wasAlive && healthBar.CurrentHealth <= 0) {
 				Instantiate(monsterController.Corpse, this.Target.transform.position, Quaternion.identity);
 				Destroy(this.Target);
 				this.gameManager.Gold += monsterController.GoldReward;

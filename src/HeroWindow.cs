@@ -17,6 +17,12 @@ public class HeroWindow : MonoBehaviour
     [SerializeField] private Text gemsLabel;
 
     private HeroSlot selectedHero;
+    private Color buyHeroButtonTextColor;
+
+    private void Awake()
+    {
+        buyHeroButtonTextColor = buyHeroButtonText.color;
+    }
 
     private void OnEnable()
     {
@@ -66,6 +72,7 @@ public class HeroWindow : MonoBehaviour
             if (hasEnoughGems)
             {
                 buyHeroButton.interactable = true;
+                buyHeroButtonText.color = buyHeroButtonTextColor;
                 buyHeroButtonText.text = "Buy Hero";
             }
             else

@@ -12,7 +12,7 @@ public class LeaderboardWindow : MonoBehaviour
     private void OnEnable()
     {
         // Subscribes before the load request so the result cannot be missed; PopulateScores
-        // unsubscribes after one result.
+        // unsubscribes after one result, and OnDisable when none came.
         GooglePlayManager.ActionScoresListLoaded += PopulateScores;
         for (int i = 0; i < leaderboardScoreHolder.transform.childCount; i++)
         {
@@ -21,6 +21,11 @@ public class LeaderboardWindow : MonoBehaviour
         }
         // The holder is cleared first so scores from an earlier opening are not duplicated.
         LoadLeaderboard();
+    }
+
+    private void OnDisable()
+    {
+        GooglePlayManager.ActionScoresListLoaded -= PopulateScores;
     }
 
     private void LoadLeaderboard()

@@ -136,6 +136,9 @@ public class GameTests
         GooglePlayManager.IsLeaderboardsDataLoaded = false;
         Do("press CloseButton", "press LeaderboardButton");
         Assert.Equal("Leaderboard data was not loaded :(", TextOf("Loading"));
+        GooglePlayManager.IsLeaderboardsDataLoaded = true;
+        Do("press CloseButton", "press LeaderboardButton");
+        Assert.Equal(new[] { "Alice", "Bob" }, Host.Objects().Where(g => g.name == "Name").Select(g => g.GetComponent<Text>().text));
     }
 
     [Fact]
@@ -229,17 +232,30 @@ public class GameTests
         Do("load Stage1", "wait 0.1");
         GameObject[] pack = Enumerable.Range(0, 5).Select(_ =>
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Monsters/Ogre"), new Vector3(0, 5), Quaternion.identity)).ToArray();
-        HeroLevel level = Resources.Load<GameObject>("Heroes/Mage").GetComponent<HeroController>().Levels[0];
+        void Shoot(string hero)
+        {
+            HeroLevel level = Resources.Load<GameObject>("Heroes/" + hero).GetComponent<HeroController>().Levels[0];
+            var shot = UnityEngine.Object.Instantiate(level.HeroAmmo, new Vector3(0, 4), Quaternion.identity).GetComponent<AmmoController>();
+            shot.heroLevel = level;
+            shot.Target = pack[0];
+            shot.StartPosition = new Vector3(0, 4);
+        }
         for (int shot = 0; shot < 2; shot++)
         {
-            var frost = UnityEngine.Object.Instantiate(level.HeroAmmo, new Vector3(0, 4), Quaternion.identity).GetComponent<AmmoController>();
-            frost.heroLevel = level;
-            frost.Target = pack[0];
-            frost.StartPosition = new Vector3(0, 4);
+            Shoot("Mage");
             Do("wait 0.2");
         }
         Assert.Equal(3, pack.Count(m => m.GetComponentInChildren<HealthBar>().CurrentHealth < 40));
         Assert.Equal(new[] { 2, 2, 2, 1, 1 }, pack.Select(m => m.transform.childCount));
+        // Two arrows land on a nearly dead monster in the same frame: it dies once.
+        Do("wait 0.5");
+        pack[0].GetComponentInChildren<HealthBar>().CurrentHealth = 1;
+        int gold = Game.Gold;
+        Shoot("Archer");
+        Shoot("Archer");
+        Do("wait 0.5");
+        Assert.Single(Host.Objects(), g => g.name == "Corpse");
+        Assert.Equal(gold + 20, Game.Gold);
     }
 
     [Fact]
@@ -247,15 +263,23 @@ public class GameTests
     {
         Do("load Survival", "press SpeedButton", "press SpeedButton", "press SpeedButton", "wait 0.1");
         Game.Health = 1000;
-        var waves = Find("WaveManager").GetComponent<SurvivalWaveManager>().Waves;
-        while (TextOf("Wave") != "Round 2 - Wave: 2/2")
-            Do("wait 1");
+        int health = Game.Health;
+        int HealthLostBy(string wave)
+        {
+            int before = health;
+            while (TextOf("Wave") != wave)
+                Do("wait 1");
+            health = Game.Health;
+            return before - health;
+        }
+        HealthLostBy("Round 2 - Wave: 2/2");
         Assert.Equal(190, Game.Gold);
-        while (TextOf("Wave") != "Round 5 - Wave: 2/2")
-            Do("wait 1");
-        Do("wait 4");
-        Assert.Equal(3, waves[1].Rushes.Length);
+        HealthLostBy("Round 5 - Wave: 2/2");
         Assert.Contains("\"Player\":10", File.ReadAllText(GooglePlayManager.ScoresFile));
+        // No hero stands, so every monster costs one health: round 5's last wave has 15 goblins,
+        // 5 ogres and the 5 bosses; round 6 has 18 and 18 goblins and 6 ogres, and no boss.
+        Assert.Equal(15 + 5 + 5, HealthLostBy("Round 6 - Wave: 1/2"));
+        Assert.Equal(18 + 18 + 6, HealthLostBy("Round 7 - Wave: 1/2"));
     }
 
     [Fact]

@@ -112,16 +112,15 @@ namespace Wisdom
                 string waveText = $"Round {currentRound} - Wave: {gameManager.Wave + 1}/{Waves.Length}";
                 gameManager.SetStaticWaveText(waveText);
                 gameManager.ShowAnimatedWaveText("Wave Started!", 1f);
-                // Every fifth round, the boss rush is appended to the last wave's shared array. It
-                // is never removed, so it stays in later rounds and gets added again each time.
+                // Every fifth round, the boss rush joins the last wave's rushes for this round only;
+                // the shared wave data is left as it is.
+                var rushes = wave.Rushes.ToList();
                 if (currentRound % 5 == 0 && lastWave)
                 {
-                    var rushes = wave.Rushes.ToList();
                     rushes.Add(bossRush);
-                    wave.Rushes = rushes.ToArray();
                 }
 
-                foreach (Rush rush in wave.Rushes)
+                foreach (Rush rush in rushes)
                 {
                     yield return new WaitForSeconds(rush.RushInterval);
                     int maxMonsters = rush.MaxMonsters * currentRound;

@@ -191,6 +191,16 @@ namespace UnityEngine
                 Wake(c);
         }
 
+        /// <summary>
+        /// Runs OnDisable on the awake, enabled scripts of the tree that are active.
+        /// </summary>
+        internal static void Sleep(GameObject g)
+        {
+            foreach (MonoBehaviour script in g.Tree().Where(o => o.activeInHierarchy).SelectMany(o => o.components)
+                .OfType<MonoBehaviour>().Where(s => s.awoken && s.enabled).ToList())
+                Call(script, "OnDisable");
+        }
+
         internal static object Call(MonoBehaviour script, string methodName)
         {
             MethodInfo method = script.GetType().GetMethod(methodName,
@@ -266,6 +276,7 @@ namespace UnityEngine
         {
             if (target is GameObject g && !g.Dead)
             {
+                Sleep(g);
                 foreach (GameObject o in g.Tree())
                     o.destroyed = true;
                 if (g.transform.parent == null)

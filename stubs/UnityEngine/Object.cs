@@ -106,6 +106,8 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             bool wasActive = activeInHierarchy;
+            if (wasActive && !value)
+                Host.Sleep(this);
             activeSelf = value;
             if (!wasActive && Host.Live(this))
                 Host.WakeTree(this);
