@@ -239,6 +239,7 @@ public class GameTests
             shot.heroLevel = level;
             shot.Target = pack[0];
             shot.StartPosition = new Vector3(0, 4);
+            shot.TargetPosition = pack[0].transform.position;
         }
         for (int shot = 0; shot < 2; shot++)
         {
