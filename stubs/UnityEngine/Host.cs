@@ -192,12 +192,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Runs OnDisable on the awake, enabled scripts of the tree that are active.
+        /// Runs OnDisable on the running scripts of the tree.
         /// </summary>
         internal static void Sleep(GameObject g)
         {
-            foreach (MonoBehaviour script in g.Tree().Where(o => o.activeInHierarchy).SelectMany(o => o.components)
-                .OfType<MonoBehaviour>().Where(s => s.awoken && s.enabled).ToList())
+            foreach (MonoBehaviour script in g.Tree().SelectMany(o => o.components).OfType<MonoBehaviour>().Where(Running).ToList())
                 Call(script, "OnDisable");
         }
 
