@@ -86,12 +86,12 @@ public class AmmoController : MonoBehaviour {
 		if (this.Target != null) {
 			GameObject hitEffect;
 			if (this.hitEffectPrefab != null) {
-				hitEffect = (GameObject)Instantiate (this.hitEffectPrefab, this.transform.position, Quaternion.identity);
+				hitEffect = Instantiate (this.hitEffectPrefab, this.transform.position, Quaternion.identity);
 				Destroy(hitEffect, 1.5f);
 			}
 
 			LayerMask mask = 1 << LayerMask.NameToLayer("Monster");
-			Collider2D[] hitColliders = Physics2D.OverlapCircleAll((Vector2)this.transform.position, this.damageRadius, mask);
+			Collider2D[] hitColliders = Physics2D.OverlapCircleAll(this.transform.position, this.damageRadius, mask);
 			// The float overload of Random.Range includes both ends, e.g. 5 to 10 gives any value
 			// from 5.0 to 10.0.
 			float finalAttack = Random.Range(this.heroLevel.MinPower, this.heroLevel.MaxPower);
@@ -125,7 +125,7 @@ public class AmmoController : MonoBehaviour {
 		if (this.Target != null) {
 			GameObject hitEffect;
 			if (this.hitEffectPrefab != null) {
-				hitEffect = (GameObject)Instantiate (this.hitEffectPrefab, this.transform.position, Quaternion.identity);
+				hitEffect = Instantiate (this.hitEffectPrefab, this.transform.position, Quaternion.identity);
 				Destroy(hitEffect, 1.5f);
 			}
 

@@ -229,7 +229,7 @@ namespace Wisdom
 
         private void SetGameSpeed(int gameSpeed)
         {
-            Time.timeScale = (float)gameSpeed;
+            Time.timeScale = gameSpeed;
             this.gameSpeedButtonText.text = string.Format("{0}x", gameSpeed);
         }
 
