@@ -37,8 +37,7 @@ public class AmmoController : MonoBehaviour {
 	private GameManager gameManager;
 
 	void Awake () {
-		GameObject gm = GameObject.FindGameObjectWithTag("GameManager");
-		this.gameManager = gm.GetComponent<GameManager>();
+		this.gameManager = GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
 	}
 
 	// Use this for initialization
@@ -84,9 +83,8 @@ public class AmmoController : MonoBehaviour {
 
 	void ApplyDamageMultipleTargets () {
 		if (this.Target != null) {
-			GameObject hitEffect;
 			if (this.hitEffectPrefab != null) {
-				hitEffect = Instantiate (this.hitEffectPrefab, this.transform.position, Quaternion.identity);
+				GameObject hitEffect = Instantiate (this.hitEffectPrefab, this.transform.position, Quaternion.identity);
 				Destroy(hitEffect, 1.5f);
 			}
 
@@ -123,9 +121,8 @@ public class AmmoController : MonoBehaviour {
 
 	void ApplyDamageSingleTarget () {
 		if (this.Target != null) {
-			GameObject hitEffect;
 			if (this.hitEffectPrefab != null) {
-				hitEffect = Instantiate (this.hitEffectPrefab, this.transform.position, Quaternion.identity);
+				GameObject hitEffect = Instantiate (this.hitEffectPrefab, this.transform.position, Quaternion.identity);
 				Destroy(hitEffect, 1.5f);
 			}
 

@@ -169,13 +169,11 @@ namespace Wisdom
                     var heroController = heroPrefab.GetComponent<HeroController>();
                     if (heroController != null)
                     {
-                        var heroAvatar = heroController.Levels[0].HeroAvatar;
-                        var hero = new Hero
+                        yield return new Hero
                         {
-                            HeroAvatar = heroAvatar,
+                            HeroAvatar = heroController.Levels[0].HeroAvatar,
                             HeroPrefab = heroPrefab
                         };
-                        yield return hero;
                     }
                 }
             }

@@ -25,8 +25,7 @@ namespace Wisdom
 
         private void Awake()
         {
-            var gameManagerObject = GameObject.FindGameObjectWithTag("GameManager");
-            gameManager = gameManagerObject.GetComponent<GameManager>();
+            gameManager = GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
 
             this.slotAudioSource = GetComponent<AudioSource>();
             this.slotSpriteRenderer = GetComponent<SpriteRenderer>();

@@ -26,10 +26,8 @@ namespace Wisdom
 
         private void Awake()
         {
-            var spawnPointObject = GameObject.FindGameObjectWithTag("SpawnPoint");
-            spawnPoint = spawnPointObject.transform;
-            var gameManagerObject = GameObject.FindGameObjectWithTag("GameManager");
-            gameManager = gameManagerObject.GetComponent<GameManager>();
+            spawnPoint = GameObject.FindGameObjectWithTag("SpawnPoint").transform;
+            gameManager = GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
         }
 
         private void Start()
@@ -109,8 +107,7 @@ namespace Wisdom
                 int score = currentRound * Waves.Length;
                 score -= Waves.Length - (gameManager.Wave + 1);
                 PlayServicesManager.Instance.SendToLeaderboard(score);
-                string waveText = $"Round {currentRound} - Wave: {gameManager.Wave + 1}/{Waves.Length}";
-                gameManager.SetStaticWaveText(waveText);
+                gameManager.SetStaticWaveText($"Round {currentRound} - Wave: {gameManager.Wave + 1}/{Waves.Length}");
                 gameManager.ShowAnimatedWaveText("Wave Started!", 1f);
                 // Every fifth round, the boss rush joins the last wave's rushes for this round only;
                 // the shared wave data is left as it is.

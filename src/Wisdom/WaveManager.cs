@@ -20,10 +20,8 @@ namespace Wisdom
 
         private void Awake()
         {
-            var spawnPointObject = GameObject.FindGameObjectWithTag("SpawnPoint");
-            spawnPoint = spawnPointObject.transform;
-            var gameManagerObject = GameObject.FindGameObjectWithTag("GameManager");
-            gameManager = gameManagerObject.GetComponent<GameManager>();
+            spawnPoint = GameObject.FindGameObjectWithTag("SpawnPoint").transform;
+            gameManager = GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
         }
 
         private void Start()
@@ -85,8 +83,7 @@ namespace Wisdom
                     yield return new WaitForSeconds(1f);
                 }
 
-                string waveText = $"Wave: {gameManager.Wave + 1}/{Waves.Length}";
-                gameManager.SetStaticWaveText(waveText);
+                gameManager.SetStaticWaveText($"Wave: {gameManager.Wave + 1}/{Waves.Length}");
                 gameManager.ShowAnimatedWaveText("Wave Started!", 1f);
 
                 foreach (Rush rush in wave.Rushes)
