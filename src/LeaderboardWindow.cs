@@ -38,7 +38,7 @@ public class LeaderboardWindow : MonoBehaviour
             loadingLabel.text = "Leaderboard data was not loaded :(";
             return;
         }
-        GooglePlayManager.Instance.LoadTopScores("YOUR_LEADERBOARD_ID", GPBoardTimeSpan.TODAY,
+        GooglePlayManager.Instance.LoadTopScores(PlayServicesManager.LeaderboardId, GPBoardTimeSpan.TODAY,
             GPCollectionType.GLOBAL, 10);
     }
 
