@@ -16,7 +16,7 @@ namespace Wisdom
         [SerializeField] private GameObject particles;
         [SerializeField] private Color commonColor;
         public GameObject SelectionObject;
-        private SpriteRenderer slotSpriteRenderer;
+        private SpriteRenderer spriteRenderer;
 
         public int RequiredStars = 0;
         public bool IsLocked { get; private set; }
@@ -25,7 +25,7 @@ namespace Wisdom
 
         private void Awake()
         {
-            this.slotSpriteRenderer = GetComponent<SpriteRenderer>();
+            this.spriteRenderer = GetComponent<SpriteRenderer>();
         }
 
         private IEnumerator Start()
@@ -53,7 +53,7 @@ namespace Wisdom
                 this.IsLocked = true;
                 this.IsCompleted = false;
                 particles.SetActive(false);
-                slotSpriteRenderer.color = Color.gray;
+                spriteRenderer.color = Color.gray;
             }
             else if (stageData != null && stageData.Stars > 0)
             {
@@ -61,14 +61,14 @@ namespace Wisdom
                 this.IsCompleted = true;
                 particles.SetActive(false);
                 this.AcquiredStars = stageData.Stars;
-                slotSpriteRenderer.color = Color.green;
+                spriteRenderer.color = Color.green;
             }
             else
             {
                 this.IsLocked = false;
                 this.IsCompleted = false;
                 particles.SetActive(true);
-                slotSpriteRenderer.color = commonColor;
+                spriteRenderer.color = commonColor;
             }
         }
     }
